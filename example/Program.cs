@@ -14,7 +14,7 @@ namespace Example
         {
             double load = double.Parse(args[0], CultureInfo.InvariantCulture);
             double tare = double.Parse(args[1], CultureInfo.InvariantCulture);
-            // IT1000 parses the replies in the current culture and expects nl-NL.
+            // Prints the readings in nl-NL, as on the library's users' machines.
             CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("nl-NL");
 
             Online.Applikation.PlaceLoad(1, load);

@@ -268,9 +268,8 @@ namespace Indicators
             double d = double.MinValue;
             if (s != null)
             {
-                // The dot is swapped for a comma, so parsing expects a comma-decimal current
-                // culture; with a dot-decimal culture the value comes out wrong or fails.
-                double.TryParse(s.Trim().Replace('.', ','), out d);
+                // The dot is swapped for a comma and parsed in nl-NL, whatever the current culture.
+                double.TryParse(s.Trim().Replace('.', ','), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CreateSpecificCulture("nl-NL"), out d);
             }
             return d;
         }
@@ -292,7 +291,7 @@ namespace Indicators
             DateTime d = DateTime.MinValue;
             if (s != null)
             {
-                DateTime.TryParse(s.Trim(), out d);
+                DateTime.TryParse(s.Trim(), CultureInfo.CreateSpecificCulture("nl-NL"), DateTimeStyles.None, out d);
             }
             return d;
         }

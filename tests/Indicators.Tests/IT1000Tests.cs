@@ -44,6 +44,11 @@ namespace Indicators.Tests
             WeightResponse live = scale.GetUnregisteredWeight();
             Assert.Equal(0, live.IdentificationNumber);
             Assert.Equal(1250.5, live.Gross);
+
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("en-US");
+            WeightResponse dotDecimal = scale.GetRegisteredWeight();
+            Assert.Equal(1250.5, dotDecimal.Gross);
+            Assert.Equal(first.WeighingMoment.Date, dotDecimal.WeighingMoment.Date);
         }
 
         [Fact]
