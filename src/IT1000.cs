@@ -109,12 +109,12 @@ namespace Indicators
         private WeightResponse ProcessResponse(string ResponseString)
         {
             // The COM LastError is checked before the text, so a nonzero error code always wins
-            // even when a reply string came back.
+            // even when a reply string came back; an "error" reply without one is UnknownStatus.
             if ((oScale.LastError != 0) || ResponseString.StartsWith("error", StringComparison.CurrentCultureIgnoreCase))
             {
                 WeightResponse response = CreateNewWeightResponse();
                 response.Raw = ResponseString;
-                response.ErrorCode = oScale.LastError.ToString();
+                response.ErrorCode = (oScale.LastError != 0 ? oScale.LastError : (int)WeightReturnCode.UnknownStatus).ToString();
                 return response;
             }
 
