@@ -36,10 +36,6 @@ namespace Indicators
 
         #region Private Fields
 
-        /// <summary>
-        /// Stays null if the constructor swallows a COMException other than the access-denied case,
-        /// and any later call then throws NullReferenceException.
-        /// </summary>
         private Online.IApplikation oScale;
 
         #endregion
@@ -61,7 +57,7 @@ namespace Indicators
 
         /// <summary>
         /// Only the COM error with HRESULT -2147024156 (0x800702E4) becomes a SecurityException;
-        /// every other COMException is caught and ignored.
+        /// every other COMException is rethrown.
         /// </summary>
         public IT1000()
         {
@@ -75,6 +71,7 @@ namespace Indicators
                 {
                     throw new System.Security.SecurityException("Voor deze actie zijn administrator rechten nodig.", ex);
                 }
+                throw;
             }
         }
         # endregion
