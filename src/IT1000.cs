@@ -127,60 +127,60 @@ namespace Indicators
 
             // Running offset into the fixed-width reply; each field is read at the offset and then
             // the offset advances by that field's width.
-            int m_CungetPtr = 0;
+            int offset = 0;
             try
             {
-                m_CungetPtr = 0;
+                offset = 0;
                 
                 // A full reply needs at least 54 characters (2+2+8+5+4+1+8+8+8+2+2+1+3), so a
                 // shorter string makes Substring throw and lands in the catch below.
                 WeightResponse wr = CreateNewWeightResponse();
-                wr.ErrorCode = ResponseString.Substring(m_CungetPtr, L_ERRORCODE);
-                m_CungetPtr += L_ERRORCODE;
+                wr.ErrorCode = ResponseString.Substring(offset, L_ERRORCODE);
+                offset += L_ERRORCODE;
 
-                wr.ScaleStatus = ResponseString.Substring(m_CungetPtr, L_SCALESTATUS);
-                m_CungetPtr += L_SCALESTATUS;
+                wr.ScaleStatus = ResponseString.Substring(offset, L_SCALESTATUS);
+                offset += L_SCALESTATUS;
 
                 string sWeighingMoment = "";
-                sWeighingMoment = ResponseString.Substring(m_CungetPtr, L_DATE);
-                m_CungetPtr += L_DATE;
+                sWeighingMoment = ResponseString.Substring(offset, L_DATE);
+                offset += L_DATE;
 
-                sWeighingMoment = sWeighingMoment + " " + ResponseString.Substring(m_CungetPtr, L_TIME);
-                m_CungetPtr += L_TIME;
+                sWeighingMoment = sWeighingMoment + " " + ResponseString.Substring(offset, L_TIME);
+                offset += L_TIME;
 
                 // A date or time that cannot be parsed leaves WeighingMoment at DateTime.MinValue
                 // and does not raise an exception.
                 wr.WeighingMoment = ConvertToDateTime(sWeighingMoment);
 
-                wr.IdentificationNumber = ConvertToInt(ResponseString.Substring(m_CungetPtr, L_IDENTNO));
-                m_CungetPtr += L_IDENTNO;
+                wr.IdentificationNumber = ConvertToInt(ResponseString.Substring(offset, L_IDENTNO));
+                offset += L_IDENTNO;
 
-                wr.ScaleNumber = ConvertToInt(ResponseString.Substring(m_CungetPtr, L_SCALENO));
-                m_CungetPtr += L_SCALENO;
+                wr.ScaleNumber = ConvertToInt(ResponseString.Substring(offset, L_SCALENO));
+                offset += L_SCALENO;
 
-                wr.Gross = ConvertToDouble(ResponseString.Substring(m_CungetPtr, L_GROSS));
-                m_CungetPtr += L_GROSS;
+                wr.Gross = ConvertToDouble(ResponseString.Substring(offset, L_GROSS));
+                offset += L_GROSS;
 
-                wr.Tare = ConvertToDouble(ResponseString.Substring(m_CungetPtr, L_TARE));
-                m_CungetPtr += L_TARE;
+                wr.Tare = ConvertToDouble(ResponseString.Substring(offset, L_TARE));
+                offset += L_TARE;
 
-                wr.Net = ConvertToDouble(ResponseString.Substring(m_CungetPtr, L_NET));
-                m_CungetPtr += L_NET;
+                wr.Net = ConvertToDouble(ResponseString.Substring(offset, L_NET));
+                offset += L_NET;
 
-                wr.Unit = ResponseString.Substring(m_CungetPtr, L_UNIT);
-                m_CungetPtr += L_UNIT;
+                wr.Unit = ResponseString.Substring(offset, L_UNIT);
+                offset += L_UNIT;
 
-                wr.TareCode = ResponseString.Substring(m_CungetPtr, L_TARECODE);
-                m_CungetPtr += L_TARECODE;
+                wr.TareCode = ResponseString.Substring(offset, L_TARECODE);
+                offset += L_TARECODE;
 
-                wr.WeighingRange = ConvertToInt(ResponseString.Substring(m_CungetPtr, L_WEIGHINGRANGE));
-                m_CungetPtr += L_WEIGHINGRANGE;
+                wr.WeighingRange = ConvertToInt(ResponseString.Substring(offset, L_WEIGHINGRANGE));
+                offset += L_WEIGHINGRANGE;
 
-                wr.TerminalNumber = ResponseString.Substring(m_CungetPtr, L_TERMINALNO);
-                m_CungetPtr += L_TERMINALNO;
+                wr.TerminalNumber = ResponseString.Substring(offset, L_TERMINALNO);
+                offset += L_TERMINALNO;
 
-                wr.Checksum = ConvertToInt(ResponseString.Substring(m_CungetPtr, L_CHECKSUM));
-                m_CungetPtr += L_CHECKSUM;
+                wr.Checksum = ConvertToInt(ResponseString.Substring(offset, L_CHECKSUM));
+                offset += L_CHECKSUM;
                 wr.Raw = ResponseString;
 
                 return wr;
