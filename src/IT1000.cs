@@ -19,7 +19,7 @@ namespace Indicators
         /// Eight characters for the date, followed by five for the time; the two are joined with a
         /// space and parsed together.
         /// </summary>
-        private const int L_DATE = 2 * 4;
+        private const int L_DATE = 8;
         private const int L_TIME = 5;
         private const int L_IDENTNO = 4;
         private const int L_SCALENO = 1;
