@@ -130,8 +130,6 @@ namespace Indicators
             int offset = 0;
             try
             {
-                offset = 0;
-                
                 // A full reply needs at least 54 characters (2+2+8+5+4+1+8+8+8+2+2+1+3), so a
                 // shorter string makes Substring throw and lands in the catch below.
                 WeightResponse wr = CreateNewWeightResponse();
@@ -141,8 +139,7 @@ namespace Indicators
                 wr.ScaleStatus = ResponseString.Substring(offset, L_SCALESTATUS);
                 offset += L_SCALESTATUS;
 
-                string sWeighingMoment = "";
-                sWeighingMoment = ResponseString.Substring(offset, L_DATE);
+                string sWeighingMoment = ResponseString.Substring(offset, L_DATE);
                 offset += L_DATE;
 
                 sWeighingMoment = sWeighingMoment + " " + ResponseString.Substring(offset, L_TIME);
@@ -201,17 +198,13 @@ namespace Indicators
 
         public WeightResponse GetRegisteredWeight()
         {
-            string ResponseString = oScale.Execute("RN");
-            WeightResponse response = ProcessResponse(ResponseString);
-            return response;
+            return ProcessResponse(oScale.Execute("RN"));
         }
 
 
         public WeightResponse GetUnregisteredWeight()
         {
-            string ResponseString = oScale.Execute("RM");
-            WeightResponse response = ProcessResponse(ResponseString);
-            return response;
+            return ProcessResponse(oScale.Execute("RM"));
         }
 
         /// <summary>
