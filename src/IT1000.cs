@@ -130,7 +130,7 @@ namespace Indicators
             int offset = 0;
             try
             {
-                // A full reply needs at least 54 characters (2+2+8+5+4+1+8+8+8+2+2+1+3), so a
+                // A full reply needs at least 62 characters (2+2+8+5+4+1+8+8+8+2+2+1+3+8), so a
                 // shorter string makes Substring throw and lands in the catch below.
                 WeightResponse wr = CreateNewWeightResponse();
                 wr.ErrorCode = ResponseString.Substring(offset, L_ERRORCODE);
